@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.EditorInput;
 using DwgHelper;
-using DwgHelper.SelectionFilter;
 using DALNEVAN.GleisachseObject;
 using DALNEVAN.Klothoiden;
 using DALNEVAN.Helper;

@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.EditorInput;
 
-using DALNEVAN.Helper.subPolyLine;
 using DALNEVAN.CurveObject;
 using DALNEVAN.Klothoiden;
 

@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
 using DwgHelper;
-using DwgHelper.SelectionFilter;
 using Autodesk.AutoCAD.Runtime;
 
 namespace DALNEVAN.GleisachseObject

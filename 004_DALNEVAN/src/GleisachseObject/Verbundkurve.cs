@@ -192,7 +192,7 @@ namespace DALNEVAN.GleisachseObject
         private void AbfrageVerbundKurveParamter(bool _vbLIsNull, bool _nbLIsNull)
         {
 
-            DALNEVAN.Klothoiden.KlothoideTyp _KTyp = DALNEVAN.Klothoiden.KlothoideTyp.None;
+            global::DALNEVAN.Klothoiden.KlothoideTyp _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.None;
             double _radius;
             double _length;
 
@@ -203,20 +203,20 @@ namespace DALNEVAN.GleisachseObject
 
             if (!_vbLIsNull)
             {
-                _KTyp = DALNEVAN.Helper.DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
+                _KTyp = global::DALNEVAN.Helper.DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
                     "Vorbogentyp? ", DALNEVANConstanten.KlothoideTyp);
-                if (_KTyp == DALNEVAN.Klothoiden.KlothoideTyp.None) return;
+                if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.None) return;
                 DALNEVANConstanten.KlothoideTyp = _KTyp;
             }
             else
             {
                 // With a zero-length entry transition the type prompt is skipped and the length
                 // stays 0.
-                _KTyp = DALNEVAN.Klothoiden.KlothoideTyp.Ohne;
+                _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne;
             }
 
             _length = 0.0;
-            if (_KTyp != DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
+            if (_KTyp != global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
                 _length = DwgHelper.BenutzerAbfragen.GetReal(
                    _ed, "\nStart-VorbogenLänge:", false, true, DALNEVANConstanten.VorgabeVorbogenLänge);
             
@@ -226,44 +226,44 @@ namespace DALNEVAN.GleisachseObject
 
             // The Ohne type is stored as Klothoide with length 0, so the record never carries
             // Ohne.
-            if (_KTyp == DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
-                _KTyp = DALNEVAN.Klothoiden.KlothoideTyp.Klothoide;
+            if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
+                _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.Klothoide;
             
-            _VorbogenKlothoide = new DALNEVAN.Klothoiden.currentKlothoide(true, (short)_KTyp, _length, _radius, true);
+            _VorbogenKlothoide = new global::DALNEVAN.Klothoiden.currentKlothoide(true, (short)_KTyp, _length, _radius, true);
 
             double _l_n;
             if (!_nbLIsNull)
             {
                 // After line 205 _KTyp is never Ohne here, so the entry type is reused and the
                 // exit type is not asked for.
-                if (_KTyp == DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
+                if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
                 {
-                    _KTyp = DALNEVAN.Helper.DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
+                    _KTyp = global::DALNEVAN.Helper.DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
                         "Vorbogentyp? ", DALNEVANConstanten.KlothoideTyp);
-                    if (_KTyp == DALNEVAN.Klothoiden.KlothoideTyp.None) return;
+                    if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.None) return;
                     DALNEVANConstanten.KlothoideTyp = _KTyp;
                 }
             }
             else
             {
-                _KTyp = DALNEVAN.Klothoiden.KlothoideTyp.Ohne;
+                _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne;
             }
 
 
             _l_n = 0.0;
-            if (_KTyp != DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
+            if (_KTyp != global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
                 _l_n = DwgHelper.BenutzerAbfragen.GetReal(
                    _ed, "\nEnde-VorbogenLänge:", false, true, DALNEVANConstanten.VorgabeVorbogenLänge);
 
-            if (_KTyp == DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
-                _KTyp = DALNEVAN.Klothoiden.KlothoideTyp.Klothoide;
+            if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
+                _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.Klothoide;
 
             if (Double.IsNaN(_l_n)) return;
 
             DALNEVANConstanten.VorgabeVorbogenLänge = _l_n;
 
             // Both transitions share the one radius entered at the start.
-            _NachbogenKlothoide = new DALNEVAN.Klothoiden.currentKlothoide(false, (short)_KTyp, _l_n, _radius, true);
+            _NachbogenKlothoide = new global::DALNEVAN.Klothoiden.currentKlothoide(false, (short)_KTyp, _l_n, _radius, true);
         }
 
 

@@ -9,14 +9,14 @@ namespace DALNEVAN.Helper
         /// <summary>
         /// Returns None when the prompt is cancelled or fails. Callers treat None as an abort.
         /// </summary>
-        public static DALNEVAN.Klothoiden.KlothoideTyp GetKlothoidenTyp(Editor _ed, string _Message, DALNEVAN.Klothoiden.KlothoideTyp _VorgabeTyp)
+        public static global::DALNEVAN.Klothoiden.KlothoideTyp GetKlothoidenTyp(Editor _ed, string _Message, global::DALNEVAN.Klothoiden.KlothoideTyp _VorgabeTyp)
         {
 
-            string _vorgabe = Enum.GetName(typeof(DALNEVAN.Klothoiden.KlothoideTyp), _VorgabeTyp);
+            string _vorgabe = Enum.GetName(typeof(global::DALNEVAN.Klothoiden.KlothoideTyp), _VorgabeTyp);
 
-            DALNEVAN.Klothoiden.KlothoideTyp _KTyp = DALNEVAN.Klothoiden.KlothoideTyp.None;
+            global::DALNEVAN.Klothoiden.KlothoideTyp _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.None;
 
-            string[] _sParams = Enum.GetNames(typeof(DALNEVAN.Klothoiden.KlothoideTyp));
+            string[] _sParams = Enum.GetNames(typeof(global::DALNEVAN.Klothoiden.KlothoideTyp));
 
 
 
@@ -31,7 +31,7 @@ namespace DALNEVAN.Helper
             PromptResult _pr = _ed.GetKeywords(kwOpts);
             if (_pr.Status == PromptStatus.OK)
             {
-                _KTyp = (DALNEVAN.Klothoiden.KlothoideTyp)Enum.Parse(typeof(DALNEVAN.Klothoiden.KlothoideTyp), _pr.StringResult);
+                _KTyp = (global::DALNEVAN.Klothoiden.KlothoideTyp)Enum.Parse(typeof(global::DALNEVAN.Klothoiden.KlothoideTyp), _pr.StringResult);
             }
 
             return _KTyp;

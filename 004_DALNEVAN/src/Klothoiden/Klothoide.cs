@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
 using DALNEVAN.GleisachseObject;
 using DALNEVAN.Helper;
-using DwgHelper.SelectionFilter;
 
 namespace DALNEVAN.Klothoiden
 {
