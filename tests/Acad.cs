@@ -30,6 +30,19 @@ namespace Tests
             return output.ToString();
         }
 
+        /// <summary>The objects of model space, through a transaction as a plug-in reads them.</summary>
+        public static System.Collections.Generic.List<Entity> ModelSpace()
+        {
+            var list = new System.Collections.Generic.List<Entity>();
+            using (Transaction t = Db.TransactionManager.StartTransaction())
+            {
+                BlockTable bt = (BlockTable)t.GetObject(Db.BlockTableId, OpenMode.ForRead);
+                foreach (ObjectId id in (BlockTableRecord)t.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForRead))
+                    list.Add((Entity)t.GetObject(id, OpenMode.ForRead));
+            }
+            return list;
+        }
+
         public static string Drawing()
         {
             StringWriter w = new StringWriter();

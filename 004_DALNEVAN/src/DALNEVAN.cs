@@ -116,6 +116,23 @@ namespace DALNEVAN
                 _tr.Commit();
             }
         }
+        /// <summary>
+        /// Gleisachse aus einem Tangentenpolygon erzeugen
+        /// </summary>
+        [CommandMethod("TK-Gleiskonstruktion")]
+        public void TK_Gleiskonstruktion()
+        {
+            _myInit();
+            clGleisachse _GA;
+            using (_tr)
+            {
+                ObjectId _PolyId = BenutzerAbfragen.SelectPolyline(_ed, "Tangentenpolygon wählen: ");
+                if (_PolyId == ObjectId.Null) return;
+                Polyline2d _pl = (Polyline2d)_tr.GetObject(_PolyId, OpenMode.ForRead);
+                _GA = new clGleisachse(subPolyLine.GetVerticies(_pl), true, _ed, _db);
+                _tr.Commit();
+            }
+        }
 
     }
 }

@@ -62,17 +62,20 @@ namespace DALNEVAN.GleisachseObject
             _tr = _db.TransactionManager.TopTransaction;
             _ed = _e;
 
-            // The three values are asked for but not kept. Any status other than OK ends the
-            // constructor.
+            // The three values give the clothoid arc between the two radii, drawn in the
+            // clothoid's own coordinates. Any status other than OK ends the constructor.
             PromptDoubleResult _r = DwgHelper.BenutzerAbfragen.GetReal(_ed, "Radius-1:", false, true, new System.Collections.Generic.List<string>(new string[] { "eXit" }));
             if(_r.Status != PromptStatus.OK) return;
+            double _R1 = _r.Value;
             
             _r = DwgHelper.BenutzerAbfragen.GetReal(_ed, "Radius-2:", false, true, new System.Collections.Generic.List<string>(new string[] { "eXit" }));
             if (_r.Status != PromptStatus.OK) return;
+            double _R2 = _r.Value;
 
             _r = DwgHelper.BenutzerAbfragen.GetReal(_ed, "Parameter-A:", false, true, new System.Collections.Generic.List<string>(new string[] { "eXit" }));
             if (_r.Status != PromptStatus.OK) return;
 
+            new currentKlothoide(true, (short)InternalKlothoideType.Klothoide, _r.Value, _R1, _R2, true).Draw(_db);
 
 
         }

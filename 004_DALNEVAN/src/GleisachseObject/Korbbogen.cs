@@ -81,7 +81,7 @@ namespace DALNEVAN.GleisachseObject
             BlockTable _bt = (BlockTable)_tr.GetObject(_db.BlockTableId, OpenMode.ForRead);
             BlockTableRecord _modelSpace = (BlockTableRecord)_tr.GetObject(_bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
             Line _Tg2 = new Line(vk1.TangentenPunkt_2, vk1.TangentenPunkt_3);
-            Line _Tg1 = new Line(vk2.TangentenPunkt_1, vk1.TangentenPunkt_2);
+            Line _Tg1 = new Line(vk1.TangentenPunkt_1, vk1.TangentenPunkt_2);
 
             _modelSpace.AppendEntity(_Tg2);
             _tr.AddNewlyCreatedDBObject(_Tg2, true);

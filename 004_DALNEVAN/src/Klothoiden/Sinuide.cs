@@ -7,7 +7,7 @@ namespace DALNEVAN.Klothoiden
     /// <summary>
     /// enthält die die Berechnungsformeln einer Sinuide
     /// </summary>
-    class Sinuide
+    class Sinuide : Klothoide
  {
 
         // ================================================================
@@ -17,6 +17,12 @@ namespace DALNEVAN.Klothoiden
         /// Konstruktor der Sinuide
         /// </summary>
         public Sinuide()
+        {}
+
+        /// <summary>
+        /// Punkte und Werte aus denselben Reihen wie die Klothoide
+        /// </summary>
+        public Sinuide( double _X, double _rad, bool _XisA ) : base( _X, _rad, _XisA )
         {}
 
 

@@ -210,19 +210,17 @@ namespace DALNEVAN.Klothoiden
             switch( this._KTyp )
             {
                 case InternalKlothoideType.Klothoide:
-                    // Only the Klothoide case uses _X, _rad and _XisA; the Sinuide branches are
-                    // built without parameters.
                     this._Klothoide = new Klothoide( _X, _rad, _XisA );
                     break;
 
                 case InternalKlothoideType.Sinuide:
-                    this._Klothoide = new Sinuide();
+                    this._Klothoide = new Sinuide( _X, _rad, _XisA );
                     break;
 
                 // Eiklothoide also creates a Sinuide, so its calc_ methods run the Sinuide
                 // formulas.
                 case InternalKlothoideType.Eiklothoide:
-                    this._Klothoide = new Sinuide();
+                    this._Klothoide = new Sinuide( _X, _rad, _XisA );
                     break;
             }
 
