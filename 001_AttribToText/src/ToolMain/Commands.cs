@@ -1,8 +1,6 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.GraphicsInterface;
-using Autodesk.AutoCAD.LayerManager;
 using Autodesk.AutoCAD.EditorInput;
 
 [assembly: CommandClass(typeof(AttribToText.ToolMain.Commands))]
