@@ -7,8 +7,7 @@ namespace SelviBex
     {
         public static void ShowSelviBex()
         {
-            // The first call only builds the panel set and leaves it hidden; later calls toggle
-            // visibility, so showing needs a second command run.
+            // The first call builds the panel set and shows it; later calls toggle visibility.
             if (ToolMain.mInitialize.mySet == null )
             {
                 //取得 ACM-WebPlette Guid
@@ -16,7 +15,7 @@ namespace SelviBex
                 // The fixed Guid lets AutoCAD restore this panel's saved size and docking between
                 // sessions.
                 ToolMain.mInitialize.mySet = new PaletteSet("SelviBex", myTarget);
-                ToolMain.mInitialize.mySet.Visible = false;
+                ToolMain.mInitialize.mySet.Visible = true;
                 ToolMain.mInitialize._control = new ucWebPalette();
                 Palette myPal = ToolMain.mInitialize.mySet.Add(ToolMain.mInitialize._PanelTitle, ToolMain.mInitialize._control);
             }
