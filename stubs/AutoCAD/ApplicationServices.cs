@@ -6,8 +6,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 {
     public class Document
     {
-        internal Document(string name, Database database, Editor editor) { Name = name; Database = database; Editor = editor; }
-        public string Name { get; private set; }
+        internal Document(Database database, Editor editor) { Database = database; Editor = editor; }
         public Database Database { get; private set; }
         public Editor Editor { get; private set; }
     }

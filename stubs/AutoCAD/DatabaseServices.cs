@@ -61,10 +61,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Extended data is neither held nor written by this stand-in: no application has any.</summary>
         public ResultBuffer GetXDataForApplication(string _applicationName) { return null; }
 
-        public void Erase() { Erase(true); }
-        public void Erase(bool erasing) { _erased = erasing; }
+        public void Erase() { _erased = true; }
         public void UpgradeOpen() { }
-        public void DowngradeOpen() { }
         public void Close() { }
         public void Dispose() { }
 
@@ -203,7 +201,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return Db.Add(record, this).ObjectId;
         }
 
-        public bool Has(string name) { return Find(name) != null; }
         public ObjectId this[string name]
         {
             get
@@ -334,10 +331,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             for (int i = 0; i < vertices.Count; i++)
                 _vertices.Add(new Vertex2d { Position = vertices[i], Bulge = bulges == null ? 0 : bulges[i] });
-            Closed = closed;
         }
 
-        public bool Closed { get; set; }
         public double Length
         {
             get
@@ -372,16 +367,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class AttributeCollection : IEnumerable
     {
-        private readonly BlockReference _reference;
         internal readonly List<AttributeReference> Items = new List<AttributeReference>();
-        internal AttributeCollection(BlockReference reference) { _reference = reference; }
 
-        public int Count { get { return Items.Count; } }
-        public ObjectId AppendAttribute(AttributeReference attribute)
-        {
-            Items.Add(attribute);
-            return _reference.Database == null ? ObjectId.Null : _reference.Database.Add(attribute, _reference).ObjectId;
-        }
         public IEnumerator GetEnumerator() { return Items.Select(a => a.ObjectId).ToList().GetEnumerator(); }
     }
 
@@ -394,7 +381,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             Position = position;
             Block = (BlockTableRecord)blockTableRecord.Target;
-            _attributes = new AttributeCollection(this);
+            _attributes = new AttributeCollection();
         }
 
         public Point3d Position { get; set; }
@@ -439,7 +426,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public TypedValue(int typeCode, object value) { _typeCode = (short)typeCode; _value = value; }
         public short TypeCode { get { return _typeCode; } }
         public object Value { get { return _value; } }
-        public override string ToString() { return "(" + _typeCode + "," + _value + ")"; }
     }
 
     public class ResultBuffer : IEnumerable, IDisposable

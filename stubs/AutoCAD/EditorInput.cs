@@ -15,16 +15,14 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class Keyword
     {
-        internal Keyword(string globalName, string localName) { GlobalName = globalName; LocalName = localName; }
+        internal Keyword(string globalName) { GlobalName = globalName; }
         public string GlobalName { get; private set; }
-        public string LocalName { get; private set; }
     }
 
     public class KeywordCollection : IEnumerable<Keyword>
     {
         private readonly List<Keyword> _items = new List<Keyword>();
-        public void Add(string globalName) { Add(globalName, globalName); }
-        public void Add(string globalName, string localName) { _items.Add(new Keyword(globalName, localName)); }
+        public void Add(string globalName) { _items.Add(new Keyword(globalName)); }
         public string Default { get; set; }
         public int Count { get { return _items.Count; } }
         public Keyword this[int index] { get { return _items[index]; } }
@@ -34,10 +32,9 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>A whole name in any case, else the one name the answer begins.</summary>
         internal string Match(string answer)
         {
-            Keyword k = _items.FirstOrDefault(i => string.Equals(i.LocalName, answer, StringComparison.OrdinalIgnoreCase)
-                                                  || string.Equals(i.GlobalName, answer, StringComparison.OrdinalIgnoreCase));
+            Keyword k = _items.FirstOrDefault(i => string.Equals(i.GlobalName, answer, StringComparison.OrdinalIgnoreCase));
             if (k != null) return k.GlobalName;
-            List<Keyword> starts = _items.Where(i => i.LocalName.StartsWith(answer, StringComparison.OrdinalIgnoreCase)).ToList();
+            List<Keyword> starts = _items.Where(i => i.GlobalName.StartsWith(answer, StringComparison.OrdinalIgnoreCase)).ToList();
             return starts.Count == 1 ? starts[0].GlobalName : null;
         }
     }
@@ -56,7 +53,7 @@ namespace Autodesk.AutoCAD.EditorInput
             string text = Message ?? "";
             if (AppendKeywordsToMessage && Keywords.Count > 0)
             {
-                text = text.TrimEnd(' ', ':') + " [" + string.Join("/", Keywords.Select(k => k.LocalName)) + "]";
+                text = text.TrimEnd(' ', ':') + " [" + string.Join("/", Keywords.Select(k => k.GlobalName)) + "]";
                 if (!string.IsNullOrEmpty(Keywords.Default)) text += " <" + Keywords.Default + ">";
                 text += ": ";
             }
@@ -155,7 +152,6 @@ namespace Autodesk.AutoCAD.EditorInput
         internal string ReadCommand() { return _in.ReadLine(); }
 
         public void WriteMessage(string message) { Write(message); }
-        public void WriteMessage(string format, params object[] args) { Write(string.Format(format, args)); }
 
         public void DrawVector(Point3d from, Point3d to, int color, bool drawHighlighted)
         {
@@ -272,7 +268,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 string answer = Ask(options.Text());
                 if (answer == null) return new PromptNestedEntityResult(PromptStatus.Cancel, "", ObjectId.Null, new ObjectId[0], Matrix3d.Identity);
                 if (answer == "") return new PromptNestedEntityResult(options.AllowNone ? PromptStatus.None : PromptStatus.Error, "", ObjectId.Null, new ObjectId[0], Matrix3d.Identity);
-                string exact = options.Keywords.FirstOrDefault(k => string.Equals(k.LocalName, answer, StringComparison.OrdinalIgnoreCase)) != null ? options.Keywords.Match(answer) : null;
+                string exact = options.Keywords.FirstOrDefault(k => string.Equals(k.GlobalName, answer, StringComparison.OrdinalIgnoreCase)) != null ? options.Keywords.Match(answer) : null;
                 List<Entity> picked = answer.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Find).ToList();
                 if (exact == null && picked.All(e => e != null) && picked.Skip(1).All(e => e is BlockReference))
                 {

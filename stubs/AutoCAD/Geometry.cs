@@ -77,10 +77,6 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public static Vector3d operator *(Vector3d v, double f) { return v.MultiplyBy(f); }
         public static Vector3d operator +(Vector3d a, Vector3d b) { return new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})", X, Y, Z);
-        }
     }
 
     /// <summary>A 4x4 transform in rows and columns, applied to column vectors.</summary>

@@ -45,7 +45,7 @@ namespace AcadStandIn
         public static Document Open(TextReader drawing, TextReader input, TextWriter output)
         {
             Database db = DrawingFile.Read(drawing);
-            Document doc = new Document("Drawing", db, new Editor(input, output, db));
+            Document doc = new Document(db, new Editor(input, output, db));
             HostApplicationServices.WorkingDatabase = db;
             Application.DocumentManager.MdiActiveDocument = doc;
             _commandObjects.Clear();

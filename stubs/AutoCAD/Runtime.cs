@@ -14,10 +14,6 @@ namespace Autodesk.AutoCAD.Runtime
     public class CommandMethodAttribute : Attribute
     {
         public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
-        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId)
-        {
-            GroupName = groupName; GlobalName = globalName; LocalizedNameId = localizedNameId;
-        }
         public string GlobalName { get; private set; }
         public string GroupName { get; private set; }
         public string LocalizedNameId { get; private set; }

@@ -8,8 +8,6 @@ namespace Autodesk.AutoCAD.Windows
 {
     public class Palette
     {
-        internal Palette(string name) { Name = name; }
-        public string Name { get; private set; }
     }
 
     public class PaletteSet
@@ -20,8 +18,6 @@ namespace Autodesk.AutoCAD.Windows
 
         public PaletteSet(string name, Guid toolId)
         {
-            Name = name;
-            Id = toolId;
             Window = new Form { Text = name, Width = 320, Height = 480 };
             Window.Controls.Add(_tabs);
             // Closing the window hides the set, as AutoCAD's palettes do.
@@ -29,8 +25,6 @@ namespace Autodesk.AutoCAD.Windows
             All.Add(this);
         }
 
-        public string Name { get; private set; }
-        public Guid Id { get; private set; }
         public bool Visible
         {
             get { return Window.Visible; }
@@ -43,7 +37,7 @@ namespace Autodesk.AutoCAD.Windows
             control.Dock = DockStyle.Fill;
             page.Controls.Add(control);
             _tabs.TabPages.Add(page);
-            return new Palette(name);
+            return new Palette();
         }
     }
 }
