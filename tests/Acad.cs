@@ -30,14 +30,14 @@ namespace Tests
             return output.ToString();
         }
 
-        /// <summary>The objects of model space, through a transaction as a plug-in reads them.</summary>
-        public static System.Collections.Generic.List<Entity> ModelSpace()
+        /// <summary>The objects of a space (model space unless named), through a transaction as a plug-in reads them.</summary>
+        public static System.Collections.Generic.List<Entity> ModelSpace(string _Space = BlockTableRecord.ModelSpace)
         {
             var list = new System.Collections.Generic.List<Entity>();
             using (Transaction t = Db.TransactionManager.StartTransaction())
             {
                 BlockTable bt = (BlockTable)t.GetObject(Db.BlockTableId, OpenMode.ForRead);
-                foreach (ObjectId id in (BlockTableRecord)t.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForRead))
+                foreach (ObjectId id in (BlockTableRecord)t.GetObject(bt[_Space], OpenMode.ForRead))
                     list.Add((Entity)t.GetObject(id, OpenMode.ForRead));
             }
             return list;

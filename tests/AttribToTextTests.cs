@@ -44,17 +44,8 @@ namespace Tests
         /// <summary>Die neuen Texte je Bereich als "Wert@x,y/Höhe/Layer".</summary>
         static string Texte(string _Bereich)
         {
-            List<string> texte = new List<string>();
-            using (Transaction t = Acad.Db.TransactionManager.StartTransaction())
-            {
-                BlockTable bt = (BlockTable)t.GetObject(Acad.Db.BlockTableId, OpenMode.ForRead);
-                foreach (ObjectId id in (BlockTableRecord)t.GetObject(bt[_Bereich], OpenMode.ForRead))
-                {
-                    DBText x = t.GetObject(id, OpenMode.ForRead) as DBText;
-                    if (x != null && x.GetType() == typeof(DBText))
-                        texte.Add(x.TextString + "@" + x.Position.X + "," + x.Position.Y + "/" + x.Height + "/" + x.Layer);
-                }
-            }
+            List<string> texte = Acad.ModelSpace(_Bereich).Where(x => x.GetType() == typeof(DBText)).Cast<DBText>()
+                .Select(x => x.TextString + "@" + x.Position.X + "," + x.Position.Y + "/" + x.Height + "/" + x.Layer).ToList();
             texte.Sort();
             return string.Join(" ", texte);
         }

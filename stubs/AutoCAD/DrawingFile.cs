@@ -49,7 +49,7 @@ namespace AcadStandIn
                 records.Add(new KeyValuePair<Type, Dictionary<string, string>>(type, values));
             }
             foreach (var r in records.Where(r => r.Value.ContainsKey("Handle")))
-                db.Reserved.Add(long.Parse(r.Value["Handle"], NumberStyles.HexNumber));
+                db.Reserved.Add(Handle(r.Value));
 
             BlockTable blocks = (BlockTable)db.BlockTableId.Target;
             LayerTable layers = (LayerTable)db.LayerTableId.Target;

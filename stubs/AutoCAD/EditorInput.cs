@@ -268,7 +268,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 string answer = Ask(options.Text());
                 if (answer == null) return new PromptNestedEntityResult(PromptStatus.Cancel, "", ObjectId.Null, new ObjectId[0], Matrix3d.Identity);
                 if (answer == "") return new PromptNestedEntityResult(options.AllowNone ? PromptStatus.None : PromptStatus.Error, "", ObjectId.Null, new ObjectId[0], Matrix3d.Identity);
-                string exact = options.Keywords.FirstOrDefault(k => string.Equals(k.GlobalName, answer, StringComparison.OrdinalIgnoreCase)) != null ? options.Keywords.Match(answer) : null;
+                Keyword exact = options.Keywords.FirstOrDefault(k => string.Equals(k.GlobalName, answer, StringComparison.OrdinalIgnoreCase));
                 List<Entity> picked = answer.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Find).ToList();
                 if (exact == null && picked.All(e => e != null) && picked.Skip(1).All(e => e is BlockReference))
                 {
@@ -281,7 +281,7 @@ namespace Autodesk.AutoCAD.EditorInput
                     foreach (BlockReference reference in containers.Skip(attribute ? 1 : 0)) transform = reference.BlockTransform.PostMultiplyBy(transform);
                     return new PromptNestedEntityResult(PromptStatus.OK, "", picked[0].ObjectId, containers.Select(c => c.ObjectId).ToArray(), transform);
                 }
-                string keyword = exact ?? options.Keywords.Match(answer);
+                string keyword = options.Keywords.Match(answer);
                 if (keyword != null) return new PromptNestedEntityResult(PromptStatus.Keyword, keyword, ObjectId.Null, new ObjectId[0], Matrix3d.Identity);
                 Write("*Invalid selection*\n");
             }
