@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Microsoft.Win32;
 using Xunit;
@@ -12,7 +13,7 @@ namespace Tests
         const string Schluessel = @"Software\Autodesk\AutoCAD\R18.1\ACAD-9001:409\Applications\AttribToText";
 
         // Zwei Blöcke mit Attributen (TUER nur im Modellbereich, SCHILD nur im Papierbereich), FENSTER
-        // auf einem gesperrten Layer im Modell- und im Papierbereich, PLAN aus einer externen Referenz.
+        // im Modellbereich auf einem gesperrten Layer, der das Öffnen zum Schreiben verwehrt, und im Papierbereich, PLAN aus einer externen Referenz.
         const string Zeichnung =
             "Layer; Name=Gesperrt; IsLocked=True\n" +
             "BlockReference; Handle=A1; Name=TUER; Position=10,10,0\n" +
@@ -65,6 +66,12 @@ namespace Tests
                     Assert.Equal(new[] { "ACM-Attributes-ReName", "ACM-Attributes-ToText", "ACM-Attributes-ToText-UNREGISTER" }, cmds.GetValueNames().OrderBy(n => n));
                 Assert.NotNull(app.OpenSubKey("Groups"));
             }
+
+            // Beim Start ohne offene Zeichnung: eingetragen, ohne Banner.
+            Registry.CurrentUser.DeleteSubKeyTree(Schluessel, false);
+            typeof(DocumentCollection).GetProperty("MdiActiveDocument").SetValue(Application.DocumentManager, null);
+            AcadStandIn.Host.NetLoad(Plugin);
+            Assert.NotNull(Registry.CurrentUser.OpenSubKey(Schluessel));
         }
 
         [Fact]

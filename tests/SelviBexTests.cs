@@ -130,6 +130,16 @@ namespace Tests
             }
             Assert.Equal(new[] { "Drei", "Eins" }, links.Select(l => l.Name));
             Assert.Equal(new Dictionary<string, string> { { "Drei", "http://drei.example.org/" }, { "Eins", "http://eins.example.org/neu" } }, Gespeichert());
+            // Das Schließfeld des Fensters speichert wie "Beenden".
+            using (frmEinstellungen frm = new frmEinstellungen(links))
+            {
+                frm.Show();
+                Waehlen(frm, "Drei");
+                Ctl<Button>(frm, "cmd_Change").PerformClick();
+                Ctl<Button>(frm, "cmd_delete").PerformClick();
+                frm.Close();
+            }
+            Assert.Equal(new Dictionary<string, string> { { "Eins", "http://eins.example.org/neu" } }, Gespeichert());
         }
     }
 }

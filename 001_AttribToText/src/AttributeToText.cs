@@ -371,7 +371,7 @@ namespace AttribToText
                     {
                         if (!id.IsErased)
                         {
-                            DBObject ent = tr.GetObject(id, OpenMode.ForRead);
+                            DBObject ent = tr.GetObject(id, OpenMode.ForRead, false, true);
                             if (ent.GetType() == typeof(AttributeDefinition))
                             {
                                 ent.UpgradeOpen();
@@ -391,7 +391,8 @@ namespace AttribToText
 
                     foreach (ObjectId brRefId in (ObjectIdCollection)hsBlockReferenzen[btrId])
                     {
-                        BlockReference br = (BlockReference)tr.GetObject(brRefId, OpenMode.ForWrite);
+                        // true: opened on a locked layer too, where opening for write would stop the conversion.
+                        BlockReference br = (BlockReference)tr.GetObject(brRefId, OpenMode.ForWrite, false, true);
                         ObjectId OwnerId = br.OwnerId;
 
                         AttributeCollection atts = br.AttributeCollection;
@@ -400,7 +401,7 @@ namespace AttribToText
                         {
                             if (!idAttr.IsErased)
                             {
-                                AttributeReference at = (AttributeReference)tr.GetObject(idAttr, OpenMode.ForWrite);
+                                AttributeReference at = (AttributeReference)tr.GetObject(idAttr, OpenMode.ForWrite, false, true);
                                 if (AttributeTagName == "" || (AttributeTagName != "" && AttributeTagName == at.Tag.ToUpper()))
                                 {
                                     // The keep-as-text question is asked once per run, at the

@@ -39,6 +39,9 @@ namespace SelviBex
             // changes the caller's list.
             this._Links = _currentLinks;
             this.InitializeComponent();
+            // Closing with the window's close box saves as "Beenden" does; that button hides the
+            // form before it closes, so it saves only once.
+            FormClosing += (s, e) => { if (Visible) cmd_Close_Click(s, e); };
             foreach (Link link in _currentLinks)
             {
                 ListViewItem itm = lvw_links.Items.Add(link.Name);

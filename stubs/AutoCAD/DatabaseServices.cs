@@ -62,7 +62,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ResultBuffer GetXDataForApplication(string _applicationName) { return null; }
 
         public void Erase() { _erased = true; }
-        public void UpgradeOpen() { }
+        /// <summary>As AutoCAD: an entity on a locked layer is opened for write only when the open asked to force it.</summary>
+        public void UpgradeOpen() { if (!ForcedOpen && IsOnLockedLayer) throw new InvalidOperationException("eOnLockedLayer"); }
+        internal bool ForcedOpen;
+        internal virtual bool IsOnLockedLayer { get { return false; } }
         public void Close() { }
         public void Dispose() { }
 
@@ -150,10 +153,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Transaction(TransactionManager manager, Transaction outer) { _manager = manager; _outer = outer; }
 
         public DBObject GetObject(ObjectId id, OpenMode mode) { return GetObject(id, mode, false); }
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) { return GetObject(id, mode, openErased, false); }
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
         {
             if (id.IsNull) throw new ArgumentException("eNullObjectId");
             if (id.IsErased && !openErased) throw new InvalidOperationException("eWasErased");
+            id.Target.ForcedOpen = forceOpenOnLockedLayer;
+            if (mode == OpenMode.ForWrite) id.Target.UpgradeOpen();
             return id.Target;
         }
 
@@ -280,6 +286,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private string _layer = "0";
         public string Layer { get { return _layer; } set { _layer = value; } }
+        internal override bool IsOnLockedLayer
+        {
+            get
+            {
+                LayerTableRecord layer = Db == null ? null : ((LayerTable)Db.LayerTableId.Target).Find(_layer) as LayerTableRecord;
+                return layer != null && layer.IsLocked;
+            }
+        }
     }
 
     public abstract class Curve : Entity { }

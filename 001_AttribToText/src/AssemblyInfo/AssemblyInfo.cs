@@ -48,7 +48,7 @@ namespace AttribToText.AssemblyInfo
 				                string locId = method.LocalizedNameId;
 				                if (locId != null)
 								{
-				                    try {cmdLcName = resmgr.GetString(locId);} catch { }
+				                    try {cmdLcName = resmgr.GetString(locId) ?? cmdName;} catch { }
 				                }
 								if (!ToolMain.mInitialize.CommandsGlobal.Contains(cmdName)) ToolMain.mInitialize.CommandsGlobal.Add(cmdName);
 								if (!ToolMain.mInitialize.CommandsLocal.Contains(cmdLcName)) ToolMain.mInitialize.CommandsLocal.Add(cmdLcName);

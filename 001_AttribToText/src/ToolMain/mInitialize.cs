@@ -56,7 +56,8 @@ namespace AttribToText.ToolMain
 			
 			DB.Database  db  = DB.HostApplicationServices.WorkingDatabase;
 			AppServ.Document doc = AppServ.Application.DocumentManager.MdiActiveDocument;
-			// Throws if no document is open when the plug-in loads, since doc would be null.
+			// Loaded at startup with no document open there is no command line for the banner.
+			if (doc == null) return;
 			EdInput.Editor ed  = doc.Editor;
 
 			ed.WriteMessage("\n-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+");

@@ -61,7 +61,7 @@ namespace SelviBex.AssemblyInfo
                                 {
                                     try
                                     {
-                                        localizedName = rm.GetString(localizedNameId);
+                                        localizedName = rm.GetString(localizedNameId) ?? cmd.GlobalName;
                                     }
                                     catch (Exception e)
                                     {
