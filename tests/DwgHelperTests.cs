@@ -96,14 +96,15 @@ namespace Tests
         }
 
         [Fact]
-        public void Nentsel_ExakterTypOderNurAbgeleiteteTypen()
+        public void Nentsel_ExakterTypOderAuchAbgeleiteteTypen()
         {
-            Editor ed = Oeffnen("B1\nA1\nA1\nA1\n*Cancel*\nD1 C1\n");
+            Editor ed = Oeffnen("B1\nA1\nA1\nA1\nA1\nD1 C1\n");
             Assert.Equal(Id("A1"), BenutzerAbfragen.Nentsel(typeof(Line), "Linie:", "Falsch!", true, ed).ObjectId);
             Assert.Contains("Falsch!", Ausgabe.ToString());
             Assert.Equal(Id("A1"), BenutzerAbfragen.Nentsel(typeof(Curve), "Kurve:", "Falsch!", false, ed).ObjectId);
-            // Ohne exakten Typ wird der Typ selbst abgewiesen, nur abgeleitete gelten.
-            Assert.Equal(PromptStatus.Cancel, BenutzerAbfragen.Nentsel(typeof(Line), "Linie:", "Falsch!", false, ed).Status);
+            // Ohne exakten Typ gilt auch der Typ selbst.
+            Assert.Equal(Id("A1"), BenutzerAbfragen.Nentsel(typeof(Line), "Linie:", "Falsch!", false, ed).ObjectId);
+            // Eine Blockreferenz: A1 liegt in keinem Block, es wird erneut gefragt.
             Assert.Equal(Id("D1"), BenutzerAbfragen.Nentsel(typeof(BlockReference), "Block:", "", true, ed).ObjectId);
         }
 

@@ -62,10 +62,7 @@ namespace DwgHelper
                     // GetType() equality is strict, so passing Curve finds nothing, while Line
                     // finds only Line objects.
                     if (dbo.GetType() == _was) all.Add(objId);
-                    dbo.Close();
                 }
-                ndbbtr.Close();
-                ndbBT.Close();
             }
             return all;
         }

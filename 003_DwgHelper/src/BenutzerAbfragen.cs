@@ -285,13 +285,13 @@ namespace DwgHelper
                         // are its outer containers.
                         ObjectId[] nestedEnts = Selected.GetContainers();
                         // The type comparison is exact, so only AttributeReference itself takes
-                        // this branch. An attribute's owning reference is taken from
-                        // nestedEnts[0].
+                        // this branch. An attribute's owning reference is its owner; the
+                        // containers are only the references around that one.
                         if (Ent.GetType() == typeof(AttributeReference))
                         {
-                            BlockRefId = nestedEnts[0];
+                            BlockRefId = Ent.OwnerId;
                             Accepted = true;
-                            for (int i = 1; i < nestedEnts.Length; i++)
+                            for (int i = 0; i < nestedEnts.Length; i++)
                             {
                                 BlockrefContainers.Add(nestedEnts[i]);
                             }
@@ -372,9 +372,9 @@ namespace DwgHelper
                         if (_was == typeof(BlockReference))
                         {
                             // For BlockReference, the innermost container is tested, not the
-                            // picked entity. The pick must therefore lie inside a reference so
-                            // that index 0 exists.
+                            // picked entity. A pick outside any reference asks again.
                             ObjectId[] topEnts = NestedResult.GetContainers();
+                            if (topEnts.Length == 0) continue;
                             DBObject ent2 = Trans.GetObject(topEnts[0], OpenMode.ForRead);
                             // An exact type check. No reject message is written on this path; the
                             // prompt simply repeats.
@@ -384,11 +384,10 @@ namespace DwgHelper
                         }
                         else
                         {
-                            // IsSubclassOf is false for the type itself. With _ExactMatch false,
-                            // an entity of exactly type _was is therefore rejected, and only
-                            // derived types pass.
+                            // With _ExactMatch false, an entity of type _was itself or of a derived
+                            // type passes.
                             if ((_ExactMatch && Ent.GetType() == _was) || // Exakt Ent vom Typ _was oder
-                                (!_ExactMatch && Ent.GetType().IsSubclassOf(_was))) // Ent kommt aus Vererbung Typ _was
+                                (!_ExactMatch && _was.IsInstanceOfType(Ent))) // Ent kommt aus Vererbung Typ _was
                                     Accepted = true;
                             else
                                 _ed.WriteMessage(_RejectMessage);

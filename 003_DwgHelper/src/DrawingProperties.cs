@@ -67,15 +67,7 @@ namespace DwgHelper
                 // the table is changed through the builder and not in place.
                 DatabaseSummaryInfoBuilder oInfoBuilder = new DatabaseSummaryInfoBuilder(_db.SummaryInfo);
                 oInfoBuilder.CustomPropertyTable.Add(_Key, _Value);
-                // Errors while storing a new property are swallowed, so the caller gets no sign
-                // that the add failed.
-                try
-                {
-                    _db.SummaryInfo = oInfoBuilder.ToDatabaseSummaryInfo();
-                }
-                catch
-                {
-                }
+                _db.SummaryInfo = oInfoBuilder.ToDatabaseSummaryInfo();
             }
             else if (_Overwrite)
             {

@@ -42,9 +42,9 @@ namespace DwgHelper
                             ObjectId xrecObj = dictionary.GetAt(_ApplicationNameDisplayed);
                             Xrecord xrec = Trans.GetObject(xrecObj, OpenMode.ForRead) as Xrecord;
 
-                            ResultBuffer ResBuf = xrec.Data;
                             // The values are copied into a new list so they remain usable after
-                            // the transaction is disposed.
+                            // the buffer and the transaction are disposed.
+                            using (ResultBuffer ResBuf = xrec.Data)
                             foreach (TypedValue TpVal in ResBuf)
                             {
                                 Result.Add(TpVal);

@@ -259,7 +259,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         /// <summary>
         /// Answered by the picked object's handle and then the handles of the block references that
-        /// hold it, innermost first; an attribute reference brings its own reference along.
+        /// hold it, innermost first; an attribute reference's own reference is not one of them.
         /// </summary>
         public PromptNestedEntityResult GetNestedEntity(PromptNestedEntityOptions options)
         {
@@ -273,12 +273,12 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (exact == null && picked.All(e => e != null) && picked.Skip(1).All(e => e is BlockReference))
                 {
                     List<BlockReference> containers = picked.Skip(1).Cast<BlockReference>().ToList();
-                    bool attribute = picked[0] is AttributeReference;
-                    if (attribute && (containers.Count == 0 || containers[0] != picked[0].Owner))
-                        containers.Insert(0, (BlockReference)picked[0].Owner);
-                    // An attribute lies in world coordinates already, not in its reference's block.
+                    // An attribute belongs to its reference, not to the reference's block: as in
+                    // AutoCAD, that reference is no container and gives no transformation.
+                    if (picked[0] is AttributeReference && containers.Count > 0 && containers[0] == picked[0].Owner)
+                        containers.RemoveAt(0);
                     Matrix3d transform = Matrix3d.Identity;
-                    foreach (BlockReference reference in containers.Skip(attribute ? 1 : 0)) transform = reference.BlockTransform.PostMultiplyBy(transform);
+                    foreach (BlockReference reference in containers) transform = reference.BlockTransform.PostMultiplyBy(transform);
                     return new PromptNestedEntityResult(PromptStatus.OK, "", picked[0].ObjectId, containers.Select(c => c.ObjectId).ToArray(), transform);
                 }
                 string keyword = options.Keywords.Match(answer);
