@@ -62,6 +62,9 @@ namespace Tests
             Acad.Run("", "TK-GleiskonstruktionDirekt\n300\n150\n100\n", Plugin);
             Polyline2d pl = Neu<Polyline2d>().Single();
             Assert.Equal(100.0 * 100 / 150 - 100.0 * 100 / 300, pl.Length, 3);
+
+            // Radius 0 ist erlaubt und gibt keine Klothoide endloser Länge.
+            Assert.DoesNotContain("Exception", Acad.Run("", "TK-GleiskonstruktionDirekt\n0\n150\n100\n", Plugin));
         }
 
         [Fact]
@@ -97,8 +100,15 @@ namespace Tests
         [Theory]
         [InlineData(Polygon, "W\n" + V + V + "V\n" + V + "V\n" + V, 8, 4)]           // Wendeklothoide an den Ecken 1 und 2
         [InlineData(Polygon, "V\n" + V + "KorbBogen\n" + V + V + "V\n" + V, 8, 4)]   // Korbbogen an den Ecken 2 und 3
-        [InlineData(PolygonRechts, "E\n200\n100\n50\nV\n" + V, 4, 3)]                // Eiklothoide an den Ecken 1 bis 3
-        [InlineData(Polygon, "V\n100\nSinuide\n20\n20\nV\n100\nOhne\n0\nV\n" + V + "V\n" + V, 6, 4)]
+        [InlineData(PolygonRechts, "E\n200\n100\n50\nV\n" + V, 3, 3)]                // Eiklothoide an den Ecken 1 bis 3
+        [InlineData(Polygon, "V\n100\nSinuide\n20\n20\nV\n100\nOhne\nOhne\nV\n" + V + "V\n" + V, 6, 4)]
+        // Zu nah am Ende für Eiklothoide, Wendeklothoide und KorbBogen: die Ecke wird erneut gefragt.
+        [InlineData(Polygon, "V\n" + V + "V\n" + V + "E\nV\n" + V + "W\nK\nV\n" + V, 8, 4)]
+        // Esc bei einer Angabe lässt die Kurve aus, Esc bei der Kurvenwahl beendet.
+        [InlineData(Polygon, "V\n*Cancel*\n", 0, 0)]
+        [InlineData(Polygon, "W\n*Cancel*\n", 0, 0)]
+        [InlineData(Polygon, "KorbBogen\n*Cancel*\n", 0, 0)]
+        [InlineData(PolygonRechts, "E\n*Cancel*\n", 0, 0)]
         public void Gleiskonstruktion_JederKonstruktionstypZeichnetSeineTeile(string _Polygon, string _Antworten, int _Uebergaenge, int _Boegen)
         {
             string output = Acad.Run(_Polygon, "TK-Gleiskonstruktion\nF1\n" + _Antworten, Plugin);
@@ -137,9 +147,12 @@ namespace Tests
             Assert.Equal(Fresnel(50, 25, Math.Sin), k.Y, 6);
             Assert.Equal(new Point3d(k.X, k.Y, 0), k.KlothoidenPunkte.Last());
             Assert.Equal(Fresnel(50, 12.5, Math.Sin), Klothoide.calc_Yi(50, 100, 12.5), 6);
+            // Die Endtangente schneidet die X-Achse bei X - Y / tan(tau).
+            Assert.Equal(k.X - k.Y / Math.Tan(k.Tau), k.TSüX, 9);
 
             Klothoide bogen = new Klothoide(100, 300, 150, true);
             Assert.Equal(100.0 * 100 / 150 - 100.0 * 100 / 300, bogen.Lü, 9);
+            Assert.Equal(bogen.Lü, new Klothoide(bogen.Lü, 300, 150, false).Lü, 9);
             Assert.Equal(bogen.NormKlothoideR1.Ue, bogen.KlothoidenPunkte.First());
             Assert.Equal(bogen.NormKlothoideR2.Ue, bogen.KlothoidenPunkte.Last());
 
@@ -159,6 +172,7 @@ namespace Tests
             Assert.Equal(k.KlothoidenPunkte, s.KlothoidenPunkte);
             Assert.Equal(k.Xm, s.Xm);
             Assert.Equal(k.DR, s.DR);
+            Assert.Equal(4, s.LausA(20, 100), 12);
         }
 
         [Fact]
@@ -190,7 +204,7 @@ namespace Tests
         public void Verbundkurve_TangentenlaengenUndOhneUebergang()
         {
             Point3d p1 = new Point3d(0, 0, 0), p2 = new Point3d(100, 0, 0), p3 = new Point3d(100, 100, 0);
-            var ed = Acad.Open("", V + "100\nOhne\n0\n", new System.IO.StringWriter()).Editor;
+            var ed = Acad.Open("", V + "100\nK\n30\n20\n100\nOhne\nOhne\n", new System.IO.StringWriter()).Editor;
             using (var tr = Acad.Db.TransactionManager.StartTransaction())
             {
                 Verbundkurve vk = new Verbundkurve(ed, Acad.Db, p1, p2, p3, true);
@@ -198,6 +212,12 @@ namespace Tests
                 // 90° Ablenkung: tan(45°) = 1.
                 Assert.Equal(k.Xm + 100 + k.DR, vk.TG1, 9);
                 Assert.Equal(k.Xm + 100 + k.DR, vk.TG2, 9);
+
+                // Ungleiche Übergänge: (R + dR1 - (dR1 - dR2)) und (R + dR2 + (dR1 - dR2)).
+                vk = new Verbundkurve(ed, Acad.Db, p1, p2, p3, true);
+                Klothoide k30 = new Klothoide(30, 100, true);
+                Assert.Equal(k30.Xm + 100 + k.DR, vk.TG1, 9);
+                Assert.Equal(k.Xm + 100 + k30.DR, vk.TG2, 9);
 
                 Verbundkurve ohne = new Verbundkurve(ed, Acad.Db, p1, p2, p3, false);
                 Assert.Equal(100, ohne.TG1, 9);

@@ -8,7 +8,7 @@ namespace DwgHelper
         private const double PI = Math.PI;
         private const double PI2 = 2.0 * Math.PI;
         private const double PI12 = PI / 2.0;
-        private const double PI32 = 3 / 2 * PI;
+        private const double PI32 = 3.0 / 2.0 * PI;
         public const double Rad2Deg = 180.0 / Math.PI;
 
         public static double RadInGrad(double _radiant)

@@ -60,7 +60,6 @@ namespace DALNEVAN
                     Line _LineObject = (Line)_tr.GetObject(_ObjID1, OpenMode.ForRead);
                     _Start1 = _LineObject.StartPoint;
                     _Ende1 = _LineObject.EndPoint;
-                    _LineObject.Close();
                 }
                 // Keeps prompting for further lines and compares each with the first one until the
                 // user cancels or picks nothing.
@@ -77,7 +76,6 @@ namespace DALNEVAN
                         Line _LineObject = (Line)_tr.GetObject(_ObjID2, OpenMode.ForRead);
                         _A = _LineObject.StartPoint;
                         _B = _LineObject.EndPoint;
-                        _LineObject.Close();
 
                         // Both directions are placed at a common origin so only the direction of
                         // each line enters the angle.

@@ -24,7 +24,7 @@ namespace DALNEVAN.GleisachseObject
         private const double PI = System.Math.PI;
         private const double PI2 = PI * 2;
         private const double PI12 = PI / 2;
-        private const double PI32 = PI * (3 / 2);
+        private const double PI32 = PI * 3 / 2;
         #endregion
 
         Autodesk.AutoCAD.DatabaseServices.Database _db;
@@ -32,6 +32,8 @@ namespace DALNEVAN.GleisachseObject
         static Autodesk.AutoCAD.EditorInput.Editor _ed;
 
         public System.Collections.Generic.List<CurveObject.CurveObject> _Curven;
+
+        private const string _ZuWenigePunkte = "\nFür diese Kurve fehlen weitere Tangentenpunkte.";
 
 
         public clGleisachse(
@@ -106,29 +108,35 @@ namespace DALNEVAN.GleisachseObject
 
 
 
-                switch ((KonstruktionTyp)DwgHelper.BenutzerAbfragen.GetKWordByEnum(
+                switch ((KonstruktionTyp?)DwgHelper.BenutzerAbfragen.GetKWordByEnum(
                         _ed,
                         "Welche Kurve soll konstruiert werden=",
                         typeof(KonstruktionTyp),
                         KonstruktionTyp.Verbundkurve))
                 {
+                    // Esc ends the construction.
+                    case null:
+                        return;
                     case KonstruktionTyp.Verbundkurve:
                         new Verbundkurve(_ed, _db, _T1, _T2, _T3);
                         break;
                     case KonstruktionTyp.Wendeklothoide:
                        // These types use one or two vertices beyond the corner. The index is then
                        // advanced so the vertices they use are not built again. Near the end of
-                       // the chain there may be no such vertex.
+                       // the chain there may be no such vertex: the corner is asked again.
+                       if (_lcT2 + 2 >= _ga.Count) { _ed.WriteMessage(_ZuWenigePunkte); _lcT2--; break; }
                        _T4 = _ga[_lcT2 + 2].Position;
                         new Wendeklothoide(_ed, _db, _T1, _T2, _T3,_T4);
                         _lcT2++;
                         break;
                     case KonstruktionTyp.KorbBogen:
+                        if (_lcT2 + 2 >= _ga.Count) { _ed.WriteMessage(_ZuWenigePunkte); _lcT2--; break; }
                         _T4 = _ga[_lcT2 + 2].Position;
                         new Korbbogen(_ed, _db, _T1, _T2, _T3, _T4);
                         _lcT2++;
                         break;
                     case KonstruktionTyp.Eiklothoide:
+                        if (_lcT2 + 3 >= _ga.Count) { _ed.WriteMessage(_ZuWenigePunkte); _lcT2--; break; }
                         _T4 = _ga[_lcT2 + 2].Position;
                         Point3d _T5 = _ga[_lcT2 + 3].Position;
                         new Eikurve(_ed, _db, _T1, _T2, _T3, _T4, _T5);

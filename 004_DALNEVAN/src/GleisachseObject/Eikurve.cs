@@ -23,7 +23,7 @@ namespace DALNEVAN.GleisachseObject
         private const double PI = 3.141592653589793;
         private const double PI2 = 6.283185307179586;
         private const double PI12 = 1.5707963267948966;
-        private const double PI32 = 3.141592653589793;
+        private const double PI32 = 4.71238898038469;
 
         private currentKlothoide _EiKlothoide;
         private currentKlothoide _VorbogenKlothoide;
@@ -230,8 +230,9 @@ namespace DALNEVAN.GleisachseObject
             _p1 = p1; _p2 = p2; _p3 = p3; _p4 = p4; _p5 = p5;
 
             // If the user cancels a prompt, the method returns early and later Klothoide fields
-            // stay unset. The following steps assume the prompts completed.
+            // stay unset; the curve is then neither calculated nor drawn.
             AbfrageEiKurveParamter(_vbLIsNull, _nbLIsNull);
+            if (_NachBogenKlothoide_Kurve2 == null) return;
             EiKurve_GetStartpunktAufTangenten_Kurve1();
             EiKurve_GetStartpunktAufTangenten_Kurve2();
             if (!_CalcOnly)
@@ -346,7 +347,6 @@ namespace DALNEVAN.GleisachseObject
             // forward by the spiral's X abscissa.
             Point3d eiStartpunkt = tkPunkt.Add(richtung.MultiplyBy(eiKlothoide.NormKlothoideR1.X));
             _EiKlothoide.TransferPointsOnTangenten(eiStartpunkt, eiStartpunkt.GetVectorTo(tangentenPunkt).GetNormal(), tangentenPunkt.GetVectorTo(bogenEndpunkt).GetNormal(), tangentenPunkt);
-            _EiKlothoide.Draw(_db);
 
             Klothoide normKlothoide = eiKlothoide.NormKlothoideR2;
             Point3d xmPunkt = eiStartpunkt.Add(richtung.Negate().MultiplyBy(normKlothoide.Xm));

@@ -17,10 +17,7 @@ namespace DALNEVAN.GleisachseObject
         const double PI = Math.PI;
         const double PI2 = 2.0 * Math.PI;
         const double PI12 = 1.0/2.0 * Math.PI;
-        /// <summary>
-        /// 3/2 is integer division and yields 1, so PI32 equals PI, not 1.5 * PI.
-        /// </summary>
-        const double PI32 = 3/2 * Math.PI;
+        const double PI32 = 3.0/2.0 * Math.PI;
         
         /// <summary>
         /// Berechnet den Winkel des Bogensegmentes mit gegebener Anfangs / Endpunkt zum vorgegebenen Mittelpunkt

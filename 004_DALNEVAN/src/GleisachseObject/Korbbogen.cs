@@ -17,10 +17,7 @@ namespace DALNEVAN.GleisachseObject
         private const double PI = 3.141592653589793;
         private const double PI2 = 6.283185307179586;
         private const double PI12 = 1.5707963267948966;
-        /// <summary>
-        /// Holds the same value as PI.
-        /// </summary>
-        private const double PI32 = 3.141592653589793;
+        private const double PI32 = 4.71238898038469;
 
         private static Database _db;
         private static Transaction _tr;
@@ -39,7 +36,10 @@ namespace DALNEVAN.GleisachseObject
         private void Create(Point3d _p1, Point3d _p2, Point3d _p3, Point3d _p4)
         {
             Verbundkurve vk1 = new Verbundkurve(_ed,_db, _p1, _p2, _p3, true);
+            // A cancelled prompt leaves the curve without transitions: nothing is built.
+            if (vk1.NachbogenKlothoide == null) return;
             Verbundkurve vk2 = new Verbundkurve(_ed,_db, _p2, _p3, _p4, true);
+            if (vk2.NachbogenKlothoide == null) return;
 
             // Angle at p2 between the first tangent and the middle leg, derived from the first
             // curve's tangent angle.
@@ -87,9 +87,6 @@ namespace DALNEVAN.GleisachseObject
             _tr.AddNewlyCreatedDBObject(_Tg2, true);
             _modelSpace.AppendEntity(_Tg1);
             _tr.AddNewlyCreatedDBObject(_Tg1, true);
-
-            _modelSpace.Close();
-            _bt.Close();
 
             // Curves are computed only after their tangent points have been moved, so the drawing
             // uses the shifted geometry.

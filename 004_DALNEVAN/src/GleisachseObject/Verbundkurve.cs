@@ -15,7 +15,7 @@ namespace DALNEVAN.GleisachseObject
         private const double PI = System.Math.PI;
         private const double PI2 = PI * 2;
         private const double PI12 = PI / 2;
-        private const double PI32 = PI * (3 / 2);
+        private const double PI32 = PI * 3 / 2;
         #endregion
 
         /// <summary>
@@ -177,9 +177,10 @@ namespace DALNEVAN.GleisachseObject
             _p1 = p1;
             _p2 = p2;
             _p3 = p3;
-            // Each return inside this method leaves one or both transitions unassigned, and the
-            // steps after it then use them.
+            // Each return inside this method (a cancelled prompt) leaves one or both transitions
+            // unassigned; the curve is then neither calculated nor drawn.
             AbfrageVerbundKurveParamter(_vbLIsNull, _nbLIsNull);
+            if (_NachbogenKlothoide == null) return;
             VerbundKurve_GetStartpunktAufTangenten();
             if (!_CalcOnly)
             {
@@ -234,9 +235,9 @@ namespace DALNEVAN.GleisachseObject
             double _l_n;
             if (!_nbLIsNull)
             {
-                // After line 205 _KTyp is never Ohne here, so the entry type is reused and the
-                // exit type is not asked for.
-                if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
+                // The exit type is asked only when the entry has no transition (stored as length
+                // 0); otherwise the entry type is used for both.
+                if (_VorbogenKlothoide.A == 0)
                 {
                     _KTyp = global::DALNEVAN.Helper.DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
                         "Vorbogentyp? ", DALNEVANConstanten.KlothoideTyp);
@@ -350,8 +351,8 @@ namespace DALNEVAN.GleisachseObject
             _TG1_ = _VorbogenKlothoide.Xm + _einKGW + _KGT3_1;
             _TG2_ = _NachbogenKlothoide.Xm + _zweiKGW - _KGT3_1;
 
-            // If only the exit transition has a zero parameter, the correction changes sign.
-            if (_VorbogenKlothoide.A > 0 && _NachbogenKlothoide.A == 0)
+            // If the entry transition has the larger shift, the correction changes sign.
+            if (_VorbogenKlothoide.DR > _NachbogenKlothoide.DR)
             {
                 _TG1_ = _VorbogenKlothoide.Xm + _einKGW - _KGT3_1;
                 _TG2_ = _NachbogenKlothoide.Xm + _zweiKGW + _KGT3_1;

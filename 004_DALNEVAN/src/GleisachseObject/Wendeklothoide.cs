@@ -17,7 +17,7 @@ namespace DALNEVAN.GleisachseObject
         private const double PI = System.Math.PI;
         private const double PI2 = PI * 2;
         private const double PI12 = PI / 2;
-        private const double PI32 = PI * (3 / 2);
+        private const double PI32 = PI * 3 / 2;
         #endregion
 
         static Autodesk.AutoCAD.DatabaseServices.Database _db;
@@ -45,7 +45,10 @@ namespace DALNEVAN.GleisachseObject
             // Both curves are built calc-only, so their corners can be moved before they are
             // drawn.
             _vbk1 = new Verbundkurve(_ed, _db, _p1, _p2, _p3, true);
+            // A cancelled prompt leaves the curve without transitions: nothing is built.
+            if (_vbk1.NachbogenKlothoide == null) return;
             _vbk2 = new Verbundkurve(_ed, _db, _p2, _p3, _p4, true);
+            if (_vbk2.NachbogenKlothoide == null) return;
 
             Double _dTanW1, _dTanW2, _dTangLength00;
 

@@ -90,8 +90,9 @@ namespace DALNEVAN.Klothoiden
             // Tangenten
             if (Tau == 0) Tk = 0;
             else Tk = Y / Math.Sin(Tau);
-            // Intersection of the end tangent with the X axis lies Tk back from the end point's X.
-            TSüX = X - Tk;
+            // Intersection of the end tangent with the X axis lies Tk·cos(Tau) back from the end
+            // point's X.
+            TSüX = X - Tk * Math.Cos(Tau);
             T1 = TSüX;
             TSüY = 0;
             TSü = new Point3d(TSüX, TSüY, 0);
@@ -103,8 +104,9 @@ namespace DALNEVAN.Klothoiden
             if (Phi == 0) Sü = 0;
             else Sü = Y / Math.Sin(Phi);
 
-            // A zero A or L gives no curve, so the point list holds only the origin.
-            if (_X != 0) 
+            // A zero A or L, or a zero radius (endless length), gives no curve, so the point list
+            // holds only the origin.
+            if (_X != 0 && Radius != 0) 
             {
                 KlothoidenPunkte = GetCurvePoints(DALNEVANConstanten.MaxSegmentLength);
             }
@@ -127,9 +129,10 @@ namespace DALNEVAN.Klothoiden
             : this()
         {
             // Both partial clothoids share the same A, so the arc from R1 to R2 is the piece of
-            // one clothoid between those radii.
-            this._NormKlothoideR1 = new Klothoide(_X, _rad, true);
-            this._NormKlothoideR2 = new Klothoide(_X, _rad2, true);
+            // one clothoid between those radii. A length L of that piece gives A² = L·R1·R2/(R1 − R2).
+            double _A = _XisA ? _X : Math.Sqrt(_X * _rad * _rad2 / (_rad - _rad2));
+            this._NormKlothoideR1 = new Klothoide(_A, _rad, true);
+            this._NormKlothoideR2 = new Klothoide(_A, _rad2, true);
 
             //Lü berechnen auf KLothoidenbogen bezogen
             Lü = NormKlothoideR2.Lü - NormKlothoideR1.Lü;
@@ -143,11 +146,11 @@ namespace DALNEVAN.Klothoiden
             _Punkte.Add(NormKlothoideR1.Ue);
             foreach (Point3d  pt in NormKlothoideR2.KlothoidenPunkte)
             {
-                // Only points beyond the R1 end are kept, so the R1 end point is not listed twice.
+                // Only points beyond the R1 end are kept, so the R1 end point is not listed twice;
+                // the last one is the R2 end point.
                 if (pt.X > NormKlothoideR1.Ue.X)
                     _Punkte.Add(pt);
             }
-            _Punkte.Add(NormKlothoideR2.Ue);
             KlothoidenPunkte = _Punkte;
 
 
@@ -252,8 +255,7 @@ namespace DALNEVAN.Klothoiden
             }
         }
         /// <summary>
-        /// Gestreckte Länge aus A und Rad zurückrechnen, da Potenzreihe hier nicht aufgeht, und die
-        /// Parameter A und L etwas tricky sind, hier ein kleiner Trick   
+        /// Gestreckte Länge aus A und Rad zurückrechnen: L = A² / R
         /// </summary>
         /// <param name="_A"></param>
         /// <param name="_Rad"></param>
@@ -261,7 +263,7 @@ namespace DALNEVAN.Klothoiden
         public static double LausA(double _A, double _Rad)
         {
             double _L = Math.Pow(_A, 2) / _Rad;
-            return AausL(_L, _Rad);
+            return _L;
         }
         /// <summary>
         /// Winkel im Bogenmaß
@@ -318,7 +320,7 @@ namespace DALNEVAN.Klothoiden
             List<double> tmpPotenzen = new List<double>();
             tmpPotenzen.Add(3); tmpPotenzen.Add(7); tmpPotenzen.Add(11); tmpPotenzen.Add(15);
             List<double> tmpTeiler = new List<double>();
-            tmpTeiler.Add(24); tmpTeiler.Add(2680); tmpTeiler.Add(506880); tmpTeiler.Add(154828800);
+            tmpTeiler.Add(24); tmpTeiler.Add(2688); tmpTeiler.Add(506880); tmpTeiler.Add(154828800);
 
             double _L = calc_L(_A, _Rad);
             double _calc = SUBcalcPotenzen(_A, _L, tmpVZ, tmpPotenzen, tmpTeiler);

@@ -93,8 +93,6 @@ namespace DALNEVAN.Klothoiden
                 BlockTableRecord _btr = (BlockTableRecord)_t.GetObject(_bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
                 _btr.AppendEntity(_l);
                 _t.AddNewlyCreatedDBObject(_l, true);
-                _btr.Close();
-                _bt.Close();
                 _t.Commit();
             }
             // The ObjectId is read after commit. It is valid because the entity was appended to

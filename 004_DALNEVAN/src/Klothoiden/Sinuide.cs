@@ -107,11 +107,10 @@ namespace DALNEVAN.Klothoiden
         /// <returns></returns>
         public static double LausA( double _A, double _Rad )
         {
-            // Converts A to a length first, then returns AausL of it, so the result is a parameter
-            // value, not a length.
+            // L = A^2 / R; example: A = 200, R = 500 gives L = 80.
             double _L = Math.Pow( _A, 2 ) / _Rad;
 
-            return AausL( _L, _Rad ); ;
+            return _L;
         }
 
 
@@ -209,7 +208,7 @@ namespace DALNEVAN.Klothoiden
             // Teiler
             List<double> _Teiler = new List<double>();
             _Teiler.Add( 24.0 );
-            _Teiler.Add( 2680.0 );
+            _Teiler.Add( 2688.0 );
             _Teiler.Add( 506880.0 );
             _Teiler.Add( 154828800.0 );
 

@@ -334,8 +334,6 @@ namespace DALNEVAN.Klothoiden
                     // Registering the new object with the transaction is required so it is
                     // committed to the database with the transaction.
                     _t.AddNewlyCreatedDBObject( _npl, true );
-                    _btr.Close();
-                    _bt.Close();
 
                     _t.Commit();
                     // The ObjectId is read after commit; it was assigned when the entity was
