@@ -172,7 +172,7 @@ namespace AttribToText
 
             bool bDeleteAttributs = false;
             bool bWasSelected     = false;
-            string iSetup         = "";
+            string sSetup         = "";
             ObjectId idSelected   = ObjectId.Null;
 
             // Loops until a valid choice or a keyword is given; answering "Nein" to the
@@ -194,7 +194,7 @@ namespace AttribToText
                 }
                 else if (entRes.ObjectId == ObjectId.Null && entRes.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.Keyword)
                 {
-                    iSetup = entRes.StringResult;
+                    sSetup = entRes.StringResult;
                     bWasSelected = true;
                 }
                 else if (entRes.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK && entRes.ObjectId != ObjectId.Null)
@@ -220,14 +220,14 @@ namespace AttribToText
                             if ((resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK || (resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.None || resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.Keyword))
                                 && resDeleteAll.StringResult == "Gewähltes")
                             {
-                                iSetup = "";
+                                sSetup = "";
                                 idSelected = idTarget;
                                 bWasSelected = true;
                             }
                             else if ((resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK || (resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.None || resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.Keyword))
                                 && resDeleteAll.StringResult == "Alle")
                             {
-                                iSetup = "";
+                                sSetup = "";
                                 idSelected = ((AttributeReference)objBase).OwnerId;
                                 bWasSelected = true;
                             }
@@ -251,7 +251,7 @@ namespace AttribToText
                             else if ((resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK || (resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.None || resDeleteAll.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.Keyword))
                                 && resDeleteAll.StringResult == "Ja")
                             {
-                                iSetup = "";
+                                sSetup = "";
                                 // For any other picked entity the owner is the block containing
                                 // it, which AttributeDelete treats as a BlockTableRecord.
                                 idSelected = ((Entity)objBase).OwnerId;
@@ -271,7 +271,7 @@ namespace AttribToText
 
             // Attributes are never deleted from here because bDeleteAttributs stays false; they
             // are only copied to text.
-            AttributeDelete(iSetup, idSelected, bDeleteAttributs);
+            AttributeDelete(sSetup, idSelected, bDeleteAttributs);
         }
 
         private static void AttributeDelete(string _Was, ObjectId _SelctedObject, bool _DeleteAttributes)
@@ -530,7 +530,6 @@ namespace AttribToText
                     if (!br.OwnerId.IsErased)
                     {
                         DBObject owner = transaction.GetObject(br.OwnerId, OpenMode.ForRead, false);
-                        Type t = owner.GetType();
                         BlockTableRecord record = (BlockTableRecord)owner;
 
                         if((_ModelSpaceOnly && record.IsLayout && record.Name.ToUpper() != BlockTableRecord.ModelSpace.ToUpper())

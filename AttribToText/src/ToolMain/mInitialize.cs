@@ -39,7 +39,7 @@ namespace AttribToText.ToolMain
 		{
 			// Assemblyinformationen auslesen
 			// notwendig für RegistryUpdate-Routinen
-			AssemblyInfo.AssemblyInfo ASMi = new AssemblyInfo.AssemblyInfo();
+			new AssemblyInfo.AssemblyInfo();
 
 			// Must follow the AssemblyInfo construction, otherwise it registers an empty name,
 			// path and command lists. The location already ends with a backslash, so it is joined
@@ -54,7 +54,6 @@ namespace AttribToText.ToolMain
 			_CommandsDisplayed.Add("Attributbezeichnungen ändern: Start mit: \"ACM-Attributes-Rename\"");
 			_CommandsDisplayed.Add("Attribute zu Text nicht mehr laden: Start mit: \"ACM-Attributes-ToText-UNREGISTER\"");
 			
-			DB.Database  db  = DB.HostApplicationServices.WorkingDatabase;
 			AppServ.Document doc = AppServ.Application.DocumentManager.MdiActiveDocument;
 			// Loaded at startup with no document open there is no command line for the banner.
 			if (doc == null) return;

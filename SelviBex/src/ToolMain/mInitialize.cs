@@ -24,7 +24,7 @@ namespace SelviBex.ToolMain
         public void Initialize()
         {
             // Assemblyinformationen auslesen, notwendig für RegistryUpdate
-            AssemblyInfo.AssemblyInfo ASMi = new AssemblyInfo.AssemblyInfo();
+            new AssemblyInfo.AssemblyInfo();
 
             RegistryUpdate.CreateDemandLoadingEntries(ApplicationName, ApplicationLocation + ApplicationFilenBaseName + ".dll",
                                                       CommandsGlobal, CommandsLocal, CommandGroups, 2, true);
