@@ -17,7 +17,7 @@ namespace SelviBex
                 ToolMain.mInitialize.mySet = new PaletteSet("SelviBex", myTarget);
                 ToolMain.mInitialize.mySet.Visible = true;
                 ToolMain.mInitialize._control = new ucWebPalette();
-                Palette myPal = ToolMain.mInitialize.mySet.Add(ToolMain.mInitialize._PanelTitle, ToolMain.mInitialize._control);
+                ToolMain.mInitialize.mySet.Add(ToolMain.mInitialize._PanelTitle, ToolMain.mInitialize._control);
             }
             else
                 ToolMain.mInitialize.mySet.Visible = !ToolMain.mInitialize.mySet.Visible;

@@ -13,15 +13,15 @@ namespace SelviBex
     /// </summary>
     public class frmEinstellungen : Form
     {
-        private Container components = (Container)null;
+        private Container components = null;
         public List<Link> _Links = new List<Link>();
         private bool _addMode = false;
         private bool _ChangeMode = false;
         private Panel panel2;
         private Button cmd_Close;
         private ListView lvw_links;
-        private ColumnHeader Name;
-        private ColumnHeader Link;
+        private ColumnHeader col_Name;
+        private ColumnHeader col_Link;
         private TextBox txt_Name;
         private TextBox txt_Link;
         private Label label1;
@@ -45,7 +45,7 @@ namespace SelviBex
             foreach (Link link in _currentLinks)
             {
                 ListViewItem itm = lvw_links.Items.Add(link.Name);
-                itm.Tag = (object)link;
+                itm.Tag = link;
                 itm.SubItems.Add(link.Url.AbsoluteUri);
             }
         }
@@ -62,8 +62,8 @@ namespace SelviBex
             panel2 = new Panel();
             cmd_Close = new Button();
             lvw_links = new ListView();
-            Name = new ColumnHeader();
-            Link = new ColumnHeader();
+            col_Name = new ColumnHeader();
+            col_Link = new ColumnHeader();
             txt_Name = new TextBox();
             txt_Link = new TextBox();
             label1 = new Label();
@@ -100,7 +100,7 @@ namespace SelviBex
             // 
             // lvw_links
             // 
-            lvw_links.Columns.AddRange(new ColumnHeader[2] { this.Name, this.Link });
+            lvw_links.Columns.AddRange(new ColumnHeader[2] { this.col_Name, this.col_Link });
             lvw_links.Dock = DockStyle.Fill;
             lvw_links.Location = new System.Drawing.Point(0, 0);
             lvw_links.Name = "lvw_links";
@@ -110,14 +110,14 @@ namespace SelviBex
             lvw_links.View = View.Details;
             lvw_links.SelectedIndexChanged += lvw_links_SelectedIndexChanged;
             // 
-            // Name
+            // col_Name
             // 
-            Name.Text = "Name";
+            col_Name.Text = "Name";
             // 
-            // Link
+            // col_Link
             // 
-            this.Link.Text = "Link";
-            this.Link.Width = 200;
+            this.col_Link.Text = "Link";
+            this.col_Link.Width = 200;
             // 
             // txt_Name
             // 
@@ -174,7 +174,7 @@ namespace SelviBex
             // 
             // cmd_delete
             // 
-            cmd_delete.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right));
+            cmd_delete.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             cmd_delete.Enabled = false;
             cmd_delete.Location = new System.Drawing.Point(389, 3);
             cmd_delete.Name = "cmd_delete";
@@ -186,7 +186,7 @@ namespace SelviBex
             // 
             // cmd_Add
             // 
-            cmd_Add.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right));
+            cmd_Add.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             cmd_Add.Location = new System.Drawing.Point(308, 3);
             cmd_Add.Name = "cmd_Add";
             cmd_Add.Size = new System.Drawing.Size(75, 23);
@@ -197,7 +197,7 @@ namespace SelviBex
             // 
             // cmd_Change
             // 
-            cmd_Change.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right));
+            cmd_Change.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             cmd_Change.Enabled = false;
             cmd_Change.Location = new System.Drawing.Point(227, 3);
             cmd_Change.Name = "cmd_Change";
@@ -209,7 +209,7 @@ namespace SelviBex
             // 
             // cmd_Save
             // 
-            cmd_Save.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right));
+            cmd_Save.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             cmd_Save.Enabled = false;
             cmd_Save.Location = new System.Drawing.Point(389, 58);
             cmd_Save.Name = "cmd_Save";
@@ -280,7 +280,7 @@ namespace SelviBex
                 Link cLink = new Link(txt_Name.Text, txt_Link.Text);
                 _Links.Add(cLink);
                 ListViewItem itm = lvw_links.Items.Add(cLink.Name);
-                itm.Tag = (object)cLink;
+                itm.Tag = cLink;
                 itm.SubItems.Add(cLink.Url.AbsoluteUri);
             }
             if (_ChangeMode)
@@ -288,23 +288,23 @@ namespace SelviBex
                 // The old entry is removed and the edited one is appended, so a changed link moves
                 // to the end of both the list and the view.
                 _Links.Remove(_cLink);
-                int index1 = -1;
-                int index2 = 0;
+                int iGefunden = -1;
+                int iIndex = 0;
                 foreach (ListViewItem listViewItem in lvw_links.Items)
                 {
                     // If several items match, the last one found is the one removed.
-                    if (((Link)listViewItem.Tag).Equals((object)_cLink))
+                    if (((Link)listViewItem.Tag).Equals(_cLink))
                     {
-                        index1 = index2;
+                        iGefunden = iIndex;
                     }
-                    ++index2;
+                    ++iIndex;
                 }
-                if (index1 >= 0)
-                    lvw_links.Items.Remove(lvw_links.Items[index1]);
+                if (iGefunden >= 0)
+                    lvw_links.Items.Remove(lvw_links.Items[iGefunden]);
                 Link cLink = new Link(txt_Name.Text, txt_Link.Text);
                 _Links.Add(cLink);
                 ListViewItem itm = lvw_links.Items.Add(cLink.Name);
-                itm.Tag = (object)cLink;
+                itm.Tag = cLink;
                 itm.SubItems.Add(cLink.Url.AbsoluteUri);
             }
             _cLink = default(Link);
@@ -341,18 +341,18 @@ namespace SelviBex
         private void cmd_delete_Click(object sender, EventArgs e)
         {
             _Links.Remove(_cLink);
-            int index1 = -1;
-            int index2 = 0;
+            int iGefunden = -1;
+            int iIndex = 0;
             foreach (ListViewItem listViewItem in lvw_links.Items)
             {
-                if (((Link)listViewItem.Tag).Equals((object)_cLink))
+                if (((Link)listViewItem.Tag).Equals(_cLink))
                 {
-                    index1 = index2;
+                    iGefunden = iIndex;
                 }
-                ++index2;
+                ++iIndex;
             }
-            if (index1 >= 0)
-                lvw_links.Items.Remove(lvw_links.Items[index1]);
+            if (iGefunden >= 0)
+                lvw_links.Items.Remove(lvw_links.Items[iGefunden]);
             txt_Name.Text = "";
             txt_Link.Text = "";
             txt_Name.ReadOnly = true;
@@ -367,18 +367,17 @@ namespace SelviBex
 
         private void cmd_Close_Click(object sender, EventArgs e)
         {
-            // The condition is constant, so the current user's hive is always used.
-            using (Microsoft.Win32.RegistryKey registryKey1 = (true ? Microsoft.Win32.Registry.CurrentUser : Microsoft.Win32.Registry.LocalMachine).OpenSubKey("Software", true))
+            using (Microsoft.Win32.RegistryKey keySoftware = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true))
             {
-                using (Microsoft.Win32.RegistryKey registryKey2 = registryKey1.CreateSubKey("SelviBex"))
+                using (Microsoft.Win32.RegistryKey keySelviBex = keySoftware.CreateSubKey("SelviBex"))
                 {
                     // Every existing value is removed first so that links deleted in the dialog do
                     // not remain. Link names are the value names, so two links with the same name
                     // leave only the last one.
-                    foreach (string name in registryKey2.GetValueNames())
-                        registryKey2.DeleteValue(name);
+                    foreach (string name in keySelviBex.GetValueNames())
+                        keySelviBex.DeleteValue(name);
                     foreach (Link link in _Links)
-                        registryKey2.SetValue(link.Name, (object)link.Url.AbsoluteUri, Microsoft.Win32.RegistryValueKind.String);
+                        keySelviBex.SetValue(link.Name, link.Url.AbsoluteUri, Microsoft.Win32.RegistryValueKind.String);
                 }
             }
             Hide();

@@ -24,9 +24,7 @@ namespace SelviBex.AssemblyInfo
             string applicationLocation = thisAssembly.Location;                        // 20/4/2012 讀取此應用程式的路徑
             FileInfo oApplicationFileInfo = new FileInfo(applicationLocation);         // 20/4/2012 開啟目錄位置類別
             ToolMain.mInitialize.ApplicationLocation = oApplicationFileInfo.DirectoryName;      // 20/4/2012 讀取程式所在目錄名稱
-            bool _check;
-            _check = ToolMain.mInitialize.ApplicationLocation.EndsWith("\\");
-            if (!_check) ToolMain.mInitialize.ApplicationLocation += "\\";
+            if (!ToolMain.mInitialize.ApplicationLocation.EndsWith("\\")) ToolMain.mInitialize.ApplicationLocation += "\\";
             ToolMain.mInitialize.ApplicationFilenBaseName = oApplicationFileInfo.Name.Substring(0, oApplicationFileInfo.Name.Length - oApplicationFileInfo.Extension.Length);
 
             ToolMain.mInitialize.CommandsGlobal = new List<string>();  // 20/4/2012 程式集旗艦資訊
