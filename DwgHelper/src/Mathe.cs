@@ -13,7 +13,7 @@ namespace DwgHelper
 
         public static double RadInGrad(double _radiant)
         {
-            return (180.0 / Math.PI) * _radiant ;
+            return Rad2Deg * _radiant ;
         }
 
         /// <summary>
@@ -51,8 +51,6 @@ namespace DwgHelper
         {
             double Winkel1 = WinkelZuXAchse(_nVec1);
             double Winkel2 = WinkelZuXAchse(_nVec2);
-            double Grad1 = 360.0 / (2.0 * Math.PI) * Winkel1;
-            double Grad2 = 360.0 / (2.0 * Math.PI) * Winkel2;
             double Winkel = Math.Abs(Winkel2 - Winkel1);
 
             // Example: directions at 0.1 and 3.5 rad differ by 3.4, which is folded to about
@@ -61,7 +59,7 @@ namespace DwgHelper
 
             int Quadr1 = GetQuadrant(_nVec1);
             int Quadr2 = GetQuadrant(_nVec2);
-            if (Math.Abs(Quadr1 - Quadr2) == 2 && Winkel < (PI / 2.0)) Winkel = PI - Winkel;
+            if (Math.Abs(Quadr1 - Quadr2) == 2 && Winkel < PI12) Winkel = PI - Winkel;
             if (Math.Abs(Quadr1 - Quadr2) == 3 && Winkel < PI) Winkel = PI - Winkel;
 
             return Winkel;

@@ -1,5 +1,4 @@
 using System;
-using System.Data.Common;
 using System.Reflection;
 
 namespace DwgHelper
@@ -87,7 +86,6 @@ namespace DwgHelper
             // Writing needs both flags, so a write-only property is never set.
             if ((_CanRead) && (_CanWrite))
             {
-                object _OrgWert = GetValue(_Object);
                 try
                 {
                     // No conversion is done; a value not assignable to Typ fails, returning false.

@@ -289,15 +289,13 @@ namespace DwgHelper
             {
                 // Parses the text as hexadecimal, for example "2A" becomes 42. Text that is empty,
                 // not hex, or too large for a long falls into the catch.
-                long a = Convert.ToInt64(_handleStr, 16);
-                Handle _handle = new Handle(a);
+                Handle _handle = new Handle(Convert.ToInt64(_handleStr, 16));
                 // Always looks up the working database, which need not be the database the handle
                 // was taken from.
                 Database _zeichnung = HostApplicationServices.WorkingDatabase;
                 // false asks not to create an id for a handle that is unknown. An unknown handle
                 // throws and ends in the catch.
-                ObjectId ResultID = _zeichnung.GetObjectId(false, _handle, 0);
-                return ResultID;
+                return _zeichnung.GetObjectId(false, _handle, 0);
             }
             catch
             {
