@@ -87,8 +87,8 @@ namespace DALNEVAN
 
                         // Converts radians to degrees; both argument orders are printed to show
                         // the effect of the order on the result.
-                        double control = Mathe.Winkel2Geraden(U1, U2, P1, P2) * 360 / (2 * Math.PI);
-                        double control2 = Mathe.Winkel2Geraden(P1, P2, U1, U2) * 360 / (2 * Math.PI);
+                        double control = Mathe.Winkel2Geraden(U1, U2, P1, P2) * Mathe.Rad2Deg;
+                        double control2 = Mathe.Winkel2Geraden(P1, P2, U1, U2) * Mathe.Rad2Deg;
 
                         _ed.WriteMessage("\nw1: " + control.ToString());
                         _ed.WriteMessage("\nw2: " + control2.ToString());
@@ -106,10 +106,9 @@ namespace DALNEVAN
         public void TK_GleiskonstruktionDirekt()
         {
             _myInit();
-            clGleisachse _GA;
             using (_tr)
             {
-                _GA = new clGleisachse(_ed, _db);
+                new clGleisachse(_ed, _db);
                 // Commit makes the entities created by clGleisachse permanent in the drawing.
                 _tr.Commit();
             }
@@ -121,13 +120,12 @@ namespace DALNEVAN
         public void TK_Gleiskonstruktion()
         {
             _myInit();
-            clGleisachse _GA;
             using (_tr)
             {
                 ObjectId _PolyId = BenutzerAbfragen.SelectPolyline(_ed, "Tangentenpolygon wählen: ");
                 if (_PolyId == ObjectId.Null) return;
                 Polyline2d _pl = (Polyline2d)_tr.GetObject(_PolyId, OpenMode.ForRead);
-                _GA = new clGleisachse(subPolyLine.GetVerticies(_pl), true, _ed, _db);
+                new clGleisachse(subPolyLine.GetVerticies(_pl), true, _ed, _db);
                 _tr.Commit();
             }
         }

@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.EditorInput;
 
 using DALNEVAN.CurveObject;
 using DALNEVAN.Klothoiden;
+using DALNEVAN.Helper;
 
 namespace DALNEVAN.GleisachseObject
 {
@@ -37,7 +38,7 @@ namespace DALNEVAN.GleisachseObject
 
 
         public clGleisachse(
-            System.Collections.Generic.List<global::DALNEVAN.Helper.subPolyLine.mVertex> _ga,
+            System.Collections.Generic.List<subPolyLine.mVertex> _ga,
             Boolean _New,
             Autodesk.AutoCAD.EditorInput.Editor _e,
             Autodesk.AutoCAD.DatabaseServices.Database _d
@@ -84,7 +85,7 @@ namespace DALNEVAN.GleisachseObject
 
 
         private void CreateAchseVonTangente(
-            System.Collections.Generic.List<global::DALNEVAN.Helper.subPolyLine.mVertex> _ga)
+            System.Collections.Generic.List<subPolyLine.mVertex> _ga)
         {
 
             Point3d _T1, _T2, _T3, _T4;

@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using DwgHelper;
 using DALNEVAN.Klothoiden;
-using DALNEVAN.GleisachseObject;
 using DALNEVAN.Helper;
 
 #pragma warning disable IDE0130
@@ -20,10 +19,10 @@ namespace DALNEVAN.GleisachseObject
     /// </summary>
     class Eikurve
     {
-        private const double PI = 3.141592653589793;
-        private const double PI2 = 6.283185307179586;
-        private const double PI12 = 1.5707963267948966;
-        private const double PI32 = 4.71238898038469;
+        private const double PI = Math.PI;
+        private const double PI2 = PI * 2;
+        private const double PI12 = PI / 2;
+        private const double PI32 = PI * 3 / 2;
 
         private currentKlothoide _EiKlothoide;
         private currentKlothoide _VorbogenKlothoide;

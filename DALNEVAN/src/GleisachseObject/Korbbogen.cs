@@ -14,10 +14,10 @@ namespace DALNEVAN.GleisachseObject
     /// </summary>
     class Korbbogen
     {
-        private const double PI = 3.141592653589793;
-        private const double PI2 = 6.283185307179586;
-        private const double PI12 = 1.5707963267948966;
-        private const double PI32 = 4.71238898038469;
+        private const double PI = Math.PI;
+        private const double PI2 = PI * 2;
+        private const double PI12 = PI / 2;
+        private const double PI32 = PI * 3 / 2;
 
         private static Database _db;
         private static Transaction _tr;
@@ -55,9 +55,6 @@ namespace DALNEVAN.GleisachseObject
             // measured perpendicular to the first tangent.
             double _bo = _b - _bv;
 
-            double _w21y = Mathe.Rad2Deg * _w21;
-            double _w2 = Mathe.Rad2Deg * vk2.TanW;
-            double _w32y = Mathe.Rad2Deg * _w32;
             double _a = _bo / Math.Tan(_w21);
             double _s1 = _bo / Math.Sin(_w32);
             double _s2 = _s1 * Math.Cos(_w32) + _a;

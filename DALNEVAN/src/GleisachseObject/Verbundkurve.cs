@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using Autodesk.AutoCAD.Geometry;
+using DALNEVAN.Helper;
+using DALNEVAN.Klothoiden;
 
 namespace DALNEVAN.GleisachseObject
 {
@@ -193,7 +195,7 @@ namespace DALNEVAN.GleisachseObject
         private void AbfrageVerbundKurveParamter(bool _vbLIsNull, bool _nbLIsNull)
         {
 
-            global::DALNEVAN.Klothoiden.KlothoideTyp _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.None;
+            KlothoideTyp _KTyp = KlothoideTyp.None;
             double _radius;
             double _length;
 
@@ -204,20 +206,20 @@ namespace DALNEVAN.GleisachseObject
 
             if (!_vbLIsNull)
             {
-                _KTyp = global::DALNEVAN.Helper.DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
+                _KTyp = DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
                     "Vorbogentyp? ", DALNEVANConstanten.KlothoideTyp);
-                if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.None) return;
+                if (_KTyp == KlothoideTyp.None) return;
                 DALNEVANConstanten.KlothoideTyp = _KTyp;
             }
             else
             {
                 // With a zero-length entry transition the type prompt is skipped and the length
                 // stays 0.
-                _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne;
+                _KTyp = KlothoideTyp.Ohne;
             }
 
             _length = 0.0;
-            if (_KTyp != global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
+            if (_KTyp != KlothoideTyp.Ohne)
                 _length = DwgHelper.BenutzerAbfragen.GetReal(
                    _ed, "\nStart-VorbogenLänge:", false, true, DALNEVANConstanten.VorgabeVorbogenLänge);
             
@@ -227,10 +229,10 @@ namespace DALNEVAN.GleisachseObject
 
             // The Ohne type is stored as Klothoide with length 0, so the record never carries
             // Ohne.
-            if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
-                _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.Klothoide;
+            if (_KTyp == KlothoideTyp.Ohne)
+                _KTyp = KlothoideTyp.Klothoide;
             
-            _VorbogenKlothoide = new global::DALNEVAN.Klothoiden.currentKlothoide(true, (short)_KTyp, _length, _radius, true);
+            _VorbogenKlothoide = new currentKlothoide(true, (short)_KTyp, _length, _radius, true);
 
             double _l_n;
             if (!_nbLIsNull)
@@ -239,32 +241,32 @@ namespace DALNEVAN.GleisachseObject
                 // 0); otherwise the entry type is used for both.
                 if (_VorbogenKlothoide.A == 0)
                 {
-                    _KTyp = global::DALNEVAN.Helper.DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
+                    _KTyp = DALNEVANBenutzerAbfragen.GetKlothoidenTyp(_ed,
                         "Vorbogentyp? ", DALNEVANConstanten.KlothoideTyp);
-                    if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.None) return;
+                    if (_KTyp == KlothoideTyp.None) return;
                     DALNEVANConstanten.KlothoideTyp = _KTyp;
                 }
             }
             else
             {
-                _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne;
+                _KTyp = KlothoideTyp.Ohne;
             }
 
 
             _l_n = 0.0;
-            if (_KTyp != global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
+            if (_KTyp != KlothoideTyp.Ohne)
                 _l_n = DwgHelper.BenutzerAbfragen.GetReal(
                    _ed, "\nEnde-VorbogenLänge:", false, true, DALNEVANConstanten.VorgabeVorbogenLänge);
 
-            if (_KTyp == global::DALNEVAN.Klothoiden.KlothoideTyp.Ohne)
-                _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.Klothoide;
+            if (_KTyp == KlothoideTyp.Ohne)
+                _KTyp = KlothoideTyp.Klothoide;
 
             if (Double.IsNaN(_l_n)) return;
 
             DALNEVANConstanten.VorgabeVorbogenLänge = _l_n;
 
             // Both transitions share the one radius entered at the start.
-            _NachbogenKlothoide = new global::DALNEVAN.Klothoiden.currentKlothoide(false, (short)_KTyp, _l_n, _radius, true);
+            _NachbogenKlothoide = new currentKlothoide(false, (short)_KTyp, _l_n, _radius, true);
         }
 
 
@@ -323,7 +325,7 @@ namespace DALNEVAN.GleisachseObject
             double _einKGW;
             double _zweiKGW;
             // This is the deflection angle, PI minus the angle between the two outward legs.
-            // Straight legs give 0, which makes both tangent lengths 0 and the Sin at line 309
+            // Straight legs give 0, which makes both tangent lengths 0 and the Sin below
             // zero.
             double _ZweiGeradenWinkel = PI - TanVecS1.GetAngleTo(TanVecS3);
             double _halberWinkel = _ZweiGeradenWinkel / 2;

@@ -40,7 +40,7 @@ namespace DALNEVAN.GleisachseObject
 
         private void Create(Point3d _p1, Point3d _p2, Point3d _p3, Point3d _p4)
         {
-            global::DALNEVAN.GleisachseObject.Verbundkurve _vbk1, _vbk2;
+            Verbundkurve _vbk1, _vbk2;
 
             // Both curves are built calc-only, so their corners can be moved before they are
             // drawn.

@@ -1,6 +1,7 @@
 using System;
 
 using Autodesk.AutoCAD.EditorInput;
+using DALNEVAN.Klothoiden;
 
 namespace DALNEVAN.Helper
 {
@@ -9,14 +10,14 @@ namespace DALNEVAN.Helper
         /// <summary>
         /// Returns None when the prompt is cancelled or fails. Callers treat None as an abort.
         /// </summary>
-        public static global::DALNEVAN.Klothoiden.KlothoideTyp GetKlothoidenTyp(Editor _ed, string _Message, global::DALNEVAN.Klothoiden.KlothoideTyp _VorgabeTyp)
+        public static KlothoideTyp GetKlothoidenTyp(Editor _ed, string _Message, KlothoideTyp _VorgabeTyp)
         {
 
-            string _vorgabe = Enum.GetName(typeof(global::DALNEVAN.Klothoiden.KlothoideTyp), _VorgabeTyp);
+            string _vorgabe = Enum.GetName(typeof(KlothoideTyp), _VorgabeTyp);
 
-            global::DALNEVAN.Klothoiden.KlothoideTyp _KTyp = global::DALNEVAN.Klothoiden.KlothoideTyp.None;
+            KlothoideTyp _KTyp = KlothoideTyp.None;
 
-            string[] _sParams = Enum.GetNames(typeof(global::DALNEVAN.Klothoiden.KlothoideTyp));
+            string[] _sParams = Enum.GetNames(typeof(KlothoideTyp));
 
 
 
@@ -31,7 +32,7 @@ namespace DALNEVAN.Helper
             PromptResult _pr = _ed.GetKeywords(kwOpts);
             if (_pr.Status == PromptStatus.OK)
             {
-                _KTyp = (global::DALNEVAN.Klothoiden.KlothoideTyp)Enum.Parse(typeof(global::DALNEVAN.Klothoiden.KlothoideTyp), _pr.StringResult);
+                _KTyp = (KlothoideTyp)Enum.Parse(typeof(KlothoideTyp), _pr.StringResult);
             }
 
             return _KTyp;

@@ -394,7 +394,6 @@ namespace DALNEVAN.Klothoiden
         public static double calc_ALPHA(double _Rad, double _Xc)
         {
             double _PHI = calc_PHI(_Rad, _Xc);
-            double _Y = calc_Yi(_Rad, _Xc, _Xc);
 
             double _Tmp = Math.PI / 2 - _PHI;
             // The two subtractions from π/2 cancel, so the result equals the PHI value.
@@ -426,10 +425,8 @@ namespace DALNEVAN.Klothoiden
         /// </summary>
         public static double calc_PHI(double _Rad, double _Xc)
         {
-            double _Pi = Math.PI;
-
             double _subacos = Math.Acos(-3 * _Xc * Math.Sqrt(3) / (4 * _Rad));
-            double _PHI = Math.Asin(Math.Sqrt(3) / 2 * Math.Cos(_subacos / 3 + _Pi));
+            double _PHI = Math.Asin(Math.Sqrt(3) / 2 * Math.Cos(_subacos / 3 + Math.PI));
             return _PHI;
 
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
+using DALNEVAN.GleisachseObject;
 
 namespace DALNEVAN.Klothoiden
 {
@@ -72,7 +73,7 @@ namespace DALNEVAN.Klothoiden
             _Endpunkt = _EndP;
 
             System.Collections.Generic.List<Double> _wl =
-                global::DALNEVAN.GleisachseObject.KonstruktionHelper.CalcBogenWinkel(
+                KonstruktionHelper.CalcBogenWinkel(
                  _Radius, _CenterPunkt, _StartPunkt, _Endpunkt);
             _StartWinkel = _wl[0];
             _EndWinkel = _wl[1];

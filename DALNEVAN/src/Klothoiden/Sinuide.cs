@@ -383,13 +383,12 @@ namespace DALNEVAN.Klothoiden
         /// <returns></returns>
         public static double calc_PHI( double _Rad, double _Xc )
         {
-            double _PI = Math.PI;
             // Acos returns NaN when its argument is outside [-1, 1], so Xc beyond 4R / (3√3) gives
             // NaN here.
             double _Acos = Math.Acos( ( -3.0 * _Xc * Math.Sqrt( 3.0 ) ) / ( 4.0 * _Rad ) );
             // Trigonometric root of a cubic, taken with a third of the angle plus PI and converted
             // to the angle via Asin.
-            double _Arcsin = Math.Asin( Math.Sqrt( 3.0 ) / 2.0 * Math.Cos( _Acos / 3.0 + _PI ) );
+            double _Arcsin = Math.Asin( Math.Sqrt( 3.0 ) / 2.0 * Math.Cos( _Acos / 3.0 + Math.PI ) );
 
             return _Arcsin;
         }
