@@ -14,7 +14,7 @@ namespace AttribToText.ToolMain
 		protected const string _ApplicationNameDisplayed = "ACM Attribute in Text umwandeln";
 
 		/// <summary>
-		/// Declared but not read by the shown code.
+		/// Declared but not read.
 		/// </summary>
 		protected const string _Kennung = "ACMATTADDRIB";
 		

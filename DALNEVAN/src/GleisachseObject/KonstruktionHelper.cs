@@ -119,9 +119,6 @@ namespace DALNEVAN.GleisachseObject
             // gestreckter Winkel?
             bool _IsGestreckt = ( Math.PI == _absWin || Math.Abs( Math.PI - _absWin ) < 0.00005 );
 
-            // Fresh copy so the mirroring below only affects the local value.
-            _TransPoint = new Point3d( _TransPoint.X, _TransPoint.Y, _TransPoint.Z );
-
 
             // aus Vorkurven bezieht sich an der -Y-Achse gespiegelt auf den zurückzudrehenden Bogen und umgekehrt
             if( _EndA > _StartA && _IsVorbogen == true )
