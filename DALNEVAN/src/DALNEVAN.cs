@@ -87,11 +87,11 @@ namespace DALNEVAN
 
                         // Converts radians to degrees; both argument orders are printed to show
                         // the effect of the order on the result.
-                        double control = Mathe.Winkel2Geraden(U1, U2, P1, P2) * Mathe.Rad2Deg;
-                        double control2 = Mathe.Winkel2Geraden(P1, P2, U1, U2) * Mathe.Rad2Deg;
+                        double _w1 = Mathe.Winkel2Geraden(U1, U2, P1, P2) * Mathe.Rad2Deg;
+                        double _w2 = Mathe.Winkel2Geraden(P1, P2, U1, U2) * Mathe.Rad2Deg;
 
-                        _ed.WriteMessage("\nw1: " + control.ToString());
-                        _ed.WriteMessage("\nw2: " + control2.ToString());
+                        _ed.WriteMessage("\nw1: " + _w1.ToString());
+                        _ed.WriteMessage("\nw2: " + _w2.ToString());
                     }
                 }
             }
